@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using System.Data;
+using System.Windows.Forms;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+
+namespace Ventilations_rapport
+{
+    class CreateActiveCaseReport
+    {
+        DAL dal = new DAL();
+
+        public void CreateReport()
+        {
+            try
+            {
+                //Set path to the report template
+                string path = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) + "\\Ventilation Rapport\\case-master.xlsx";
+
+                //Check if report is found, and them make the report
+                if (File.Exists(path))
+                {
+                    DataTable activCases = dal.GetActiveCasesWithUser();
+
+                    //Set loading bar
+                    LoadingForm loadingBar = new LoadingForm();
+                    loadingBar.Show();
+                    // With no active cases Maximum is 0, the loop is skipped and an empty report
+                    // is still saved and opened.
+                    loadingBar.pb_Loading.Maximum = activCases.Rows.Count;
+                    loadingBar.pb_Loading.Step = 1;
+                    loadingBar.pb_Loading.Value = 0;
+                    loadingBar.pb_Loading.Show();
+                    loadingBar.pb_Loading.Visible = true;
+
+                    //Intilize the excel
+                    Microsoft.Office.Interop.Excel.Application excel = new Microsoft.Office.Interop.Excel.Application();
+                    Microsoft.Office.Interop.Excel.Workbooks workbooks = excel.Workbooks;
+                    Microsoft.Office.Interop.Excel.Workbook workbook = workbooks.Open(path);
+                    Microsoft.Office.Interop.Excel.Worksheet worksheet = workbook.ActiveSheet;
+
+                    //Add all the active cases to the report
+                    int x = 0;
+                    // Row 1 of the template is left untouched; data starts at row 2, one row per
+                    // case, using the first five columns of each result row.
+                    foreach (DataRow dr in activCases.Rows)
+                    {
+                        // Text format is set before the value is written, so the five columns keep
+                        // leading zeros and are not turned into numbers or dates.
+                        worksheet.Cells[2 + x, 1].NumberFormat = "@";
+                        worksheet.Cells[2 + x, 1] = dr[0];
+                        worksheet.Cells[2 + x, 2].NumberFormat = "@";
+                        worksheet.Cells[2 + x, 2] = dr[1];
+                        worksheet.Cells[2 + x, 3].NumberFormat = "@";
+                        worksheet.Cells[2 + x, 3] = dr[2];
+                        worksheet.Cells[2 + x, 4].NumberFormat = "@";
+                        worksheet.Cells[2 + x, 4] = dr[3];
+                        worksheet.Cells[2 + x, 5].NumberFormat = "@";
+                        worksheet.Cells[2 + x, 5] = dr[4];
+
+                        x++;
+                        // Setting Value to x and then back to x - 1 makes the bar jump to the new
+                        // value instead of animating towards it; x never exceeds Maximum because
+                        // Maximum is the row count.
+                        loadingBar.pb_Loading.Value = x;
+
+                        //Force value chage, to make transition shmoth
+                        loadingBar.pb_Loading.Value = x - 1;
+                        // Percentage of rows written so far, from the lowered Value, so it reads
+                        // one row behind: with 4 rows the label shows 0, 25, 50, 75 and never
+                        // 100%.
+                        loadingBar.lbl_Loading.Text = Math.Round((Convert.ToDouble(loadingBar.pb_Loading.Value) / Convert.ToDouble(loadingBar.pb_Loading.Maximum)) * 100, 0).ToString() + "%";
+                    }
+
+                    //Save report as
+                    string worksheetName = "Sag liste " + System.DateTime.Now.ToString().Replace("/", "-").Replace(":", ".") + ".xlsx";
+                    // The folder setting is joined to the name as it stands, so it must end with a
+                    // path separator.
+                    workbook.SaveAs(Properties.Settings.Default["reportPath"] + worksheetName);
+
+                    //Release excel sheets
+                    Marshal.ReleaseComObject(worksheet);
+                    Marshal.ReleaseComObject(workbooks);
+
+                    //Close the file
+                    workbook.Close(0, Type.Missing, Type.Missing);
+                    Marshal.ReleaseComObject(workbook);
+
+                    //Close and release the excel
+                    excel.Quit();
+                    Marshal.ReleaseComObject(excel);
+
+                    //Close loadingBar
+                    loadingBar.Close();
+
+                    //Open the excel, once compleat
+                    Process.Start(Properties.Settings.Default["reportPath"] + worksheetName);
+                }
+                //File was not fount show error message
+                else
+                {
+                    MessageBox.Show("excel documented der bruges til at lave rapporten kunne ikke finds, kontakt adimistratoren");
+                }
+            }
+            catch
+            {
+                // Any failure lands here; Excel and the loading window opened before it are left
+                // open.
+                MessageBox.Show("Noget gik galt under forsøget på at generere en liste af aktive sager, prøve igen og kontakt adimistratoren hvis det igen ikke virker.");
+            }
+        }
+    }
+}

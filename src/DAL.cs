@@ -14,7 +14,7 @@ namespace Ventilations_rapport
     /// </summary>
     class DAL
     {
-        private readonly String connectionString = "Server=db.example;Database=v_report;Uid=<db-user>;Pwd=<db-password>;";
+        private readonly String connectionString = Properties.Settings.Default["connectionString"].ToString();
 
         /// <summary>
         /// Returns one row whose first column holds the match count; 0 means the username is free.
@@ -815,14 +815,15 @@ namespace Ventilations_rapport
 
                 ProcessStartInfo proc = new ProcessStartInfo();
 
-                proc.FileName = Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86) + @"\Ventilation Rapport\mysqldump.exe";
+                proc.FileName = (Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86) + @"\Ventilation Rapport\mysqldump.exe").Replace('\\', Path.DirectorySeparatorChar);
 
                 proc.RedirectStandardInput = false;
                 proc.RedirectStandardOutput = true;
 
                 // The charset option is packed into the first placeholder, so it follows the -u
                 // value as a separate argument.
-                proc.Arguments = string.Format(@"-u{0} -p{1} -h{2} {3}", "<db-user> --default-character-set=latin1", "<db-password>", "admin.db.example", "v_report");
+                var db = new MySqlConnectionStringBuilder(connectionString);
+                proc.Arguments = string.Format(@"-u{0} -p{1} -h{2} {3}", db.UserID + " --default-character-set=latin1", db.Password, db.Server, db.Database);
                 proc.UseShellExecute = false;
 
                 Process p = Process.Start(proc);

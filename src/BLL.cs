@@ -963,8 +963,8 @@ namespace Ventilations_rapport
 
         #region Log ind/ Lav sag nr/ Ændr aktive bruger
         /// <summary>
-        /// Column 1 of the result is read twice. It is used as the access flag that decides whether
-        /// sign-in is allowed, and it is also used as CurrentUsername. The static user fields are
+        /// Column 1 of the result is the access flag that decides whether sign-in is allowed, and
+        /// CurrentUsername is the user name that signed in. The static user fields are
         /// set before LogLogin runs, so they stay set even if logging the sign-in fails and this
         /// method returns false.
         /// </summary>
@@ -985,7 +985,7 @@ namespace Ventilations_rapport
                 else
                 {
                     CurrentUserId = Convert.ToInt32(dataTable.Rows[0][0]);
-                    CurrentUsername = dataTable.Rows[0][1].ToString();
+                    CurrentUsername = username;
                     Admin = Convert.ToBoolean(dataTable.Rows[0][2]);
 
                     return dal.LogLogin(programVersion, CurrentUserId);

@@ -255,9 +255,9 @@ namespace Ventilations_rapport
                                     excelSecondaryRange.Copy(ess2);
                                     differenceCount += 68;
                                     // At this point differenceCount2 already holds the 40 lines
-                                    // just written, so adding 23 moves it 63 rows past the page
-                                    // start.
-                                    differenceCount2 += 23;
+                                    // just written, so adding 28 moves it to row 23 of the new
+                                    // page.
+                                    differenceCount2 += 28;
                                     pageRowCount = 0;
                                     checkAfMoedeDeltagerList = false;
                                     afMoedeDeltagereCount = 0;
@@ -465,10 +465,10 @@ namespace Ventilations_rapport
                                         {
                                             excelWorkSheet.Cells[6 + differenceCount, 1].Value = (excelWorkSheet.Cells[6 + differenceCount, 1]).Value + "\n" + ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
                                         }
-                                        // Clearing the flag at counts 3, 6 and 9 means the next
-                                        // entry replaces the cell text rather than appending to
-                                        // it.
-                                        if (afMoedeDeltagereCount == 3)
+                                        // Clearing the flag at counts 10, 20 and 30, when a column
+                                        // is full, means the next column starts with its own first
+                                        // entry rather than appending to it.
+                                        if (afMoedeDeltagereCount == 10)
                                         {
                                             checkAfMoedeDeltagerList = false;
                                         }
@@ -485,7 +485,7 @@ namespace Ventilations_rapport
                                         {
                                             excelWorkSheet.Cells[6 + differenceCount, 6].Value = (excelWorkSheet.Cells[6 + differenceCount, 6]).Value + "\n" + ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
                                         }
-                                        if (afMoedeDeltagereCount == 6)
+                                        if (afMoedeDeltagereCount == 20)
                                         {
                                             checkAfMoedeDeltagerList = false;
                                         }
@@ -502,7 +502,7 @@ namespace Ventilations_rapport
                                         {
                                             excelWorkSheet.Cells[6 + differenceCount, 15].Value = (excelWorkSheet.Cells[6 + differenceCount, 15]).Value + "\n" + ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
                                         }
-                                        if (afMoedeDeltagereCount == 9)
+                                        if (afMoedeDeltagereCount == 30)
                                         {
                                             checkAfMoedeDeltagerList = false;
                                         }
@@ -526,12 +526,11 @@ namespace Ventilations_rapport
 
 
 
-                                // This format is set after the text is written and is applied to
-                                // column 24, while the text above goes to column 25.
+                                // This format is set after the text is written.
                                 excelWorkSheet.Cells[6 + differenceCount, 1].NumberFormat = "@";
                                 excelWorkSheet.Cells[6 + differenceCount, 6].NumberFormat = "@";
                                 excelWorkSheet.Cells[6 + differenceCount, 15].NumberFormat = "@";
-                                excelWorkSheet.Cells[6 + differenceCount, 24].NumberFormat = "@";
+                                excelWorkSheet.Cells[6 + differenceCount, 25].NumberFormat = "@";
                                 // Prints "Ja" or "Nej". DBNull leaves the cell blank.
                                 if (ev[33] != DBNull.Value)
                                 {

@@ -41,8 +41,8 @@ namespace Ventilations_rapport.Tests
     }
 
     /// <summary>
-    /// Reads and writes the program's database directly, with parameters @p0, @p1, ... On Dispose
-    /// every test leaves it as the schema seeds it.
+    /// Reads and writes the program's database directly, with parameters @p0, @p1, ... Each test
+    /// starts and leaves it as the schema seeds it.
     /// </summary>
     public class Database : IDisposable
     {
@@ -64,6 +64,11 @@ namespace Ventilations_rapport.Tests
         public static int Insert(string sql, params object[] values)
         {
             return Convert.ToInt32(Scalar(sql + "; select last_insert_id()", values));
+        }
+
+        public Database()
+        {
+            Dispose();
         }
 
         public void Dispose()

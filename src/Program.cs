@@ -39,12 +39,15 @@ namespace Ventilations_rapport
                 return;
             }
 
+            // The window stands where the main window does in the full program: it is up before
+            // the job, so the job's own windows open over it, and its message loop runs the
+            // loading bar and the refused report's timer.
+            Form window = new Form { Text = args[2], Width = 800, Height = 500 };
+            window.Show();
+
             object result = RunJob(job, args.Skip(3).ToArray());
             Console.WriteLine(ToText(result));
 
-            // The window's message loop is what the main window gives the jobs in the full
-            // program: the loading bar and the refused report's timer run on it.
-            Form window = new Form { Text = args[2], Width = 800, Height = 500 };
             if (result is DataTable)
                 window.Controls.Add(new DataGridView { DataSource = result, Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false });
             else

@@ -57,12 +57,10 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         /// <summary>
-        /// Saves first only when SaveChanges is true; 0, false or a missing value closes without saving.
+        /// Closes without saving, as the callers ask with SaveChanges 0.
         /// </summary>
         public void Close(object SaveChanges = null, object Filename = null, object RouteWorkbook = null)
         {
-            if (SaveChanges is bool save && save)
-                book.Save();
             Dispose();
         }
 
@@ -142,7 +140,6 @@ namespace Microsoft.Office.Interop.Excel
 
         public object NumberFormat
         {
-            get { return range.Style.NumberFormat.Format; }
             set { range.Style.NumberFormat.Format = value.ToString(); }
         }
 

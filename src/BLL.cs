@@ -1045,7 +1045,7 @@ namespace Ventilations_rapport
         public DataTable GetAllFloors(int caseId)
         {
             DataTable dataTable = dal.GetAllFloors(caseId );
-            if (dal.GetAllFloors(caseId) == null) return null;
+            if (dataTable == null) return null;
 
             dataTable.Columns.Add("", typeof(string));
 

@@ -13,6 +13,10 @@ namespace Ventilations_rapport
 
         public void CreateReport()
         {
+            // Declared here, so the catch below can close what was opened before a failure.
+            LoadingForm loadingBar = null;
+            Microsoft.Office.Interop.Excel.Application excel = null;
+            Microsoft.Office.Interop.Excel.Workbook workbook = null;
             try
             {
                 //Set path to the report template
@@ -24,7 +28,7 @@ namespace Ventilations_rapport
                     DataTable activCases = dal.GetActiveCasesWithUser();
 
                     //Set loading bar
-                    LoadingForm loadingBar = new LoadingForm();
+                    loadingBar = new LoadingForm();
                     loadingBar.Show();
                     // With no active cases Maximum is 0, the loop is skipped and an empty report
                     // is still saved and opened.
@@ -35,9 +39,9 @@ namespace Ventilations_rapport
                     loadingBar.pb_Loading.Visible = true;
 
                     //Intilize the excel
-                    Microsoft.Office.Interop.Excel.Application excel = new Microsoft.Office.Interop.Excel.Application();
+                    excel = new Microsoft.Office.Interop.Excel.Application();
                     Microsoft.Office.Interop.Excel.Workbooks workbooks = excel.Workbooks;
-                    Microsoft.Office.Interop.Excel.Workbook workbook = workbooks.Open(path);
+                    workbook = workbooks.Open(path);
                     Microsoft.Office.Interop.Excel.Worksheet worksheet = workbook.ActiveSheet;
 
                     //Add all the active cases to the report
@@ -60,16 +64,15 @@ namespace Ventilations_rapport
                         worksheet.Cells[2 + x, 5] = dr[4];
 
                         x++;
-                        // Setting Value to x and then back to x - 1 makes the bar jump to the new
-                        // value instead of animating towards it; x never exceeds Maximum because
-                        // Maximum is the row count.
+                        // Value is set to x, back to x - 1 and to x again, so the bar ends on the
+                        // rows written; x never exceeds Maximum because Maximum is the row count.
                         loadingBar.pb_Loading.Value = x;
 
                         //Force value chage, to make transition shmoth
                         loadingBar.pb_Loading.Value = x - 1;
-                        // Percentage of rows written so far, from the lowered Value, so it reads
-                        // one row behind: with 4 rows the label shows 0, 25, 50, 75 and never
-                        // 100%.
+                        loadingBar.pb_Loading.Value = x;
+                        // Percentage of rows written so far: with 4 rows the label shows 25, 50,
+                        // 75 and 100%.
                         loadingBar.lbl_Loading.Text = Math.Round((Convert.ToDouble(loadingBar.pb_Loading.Value) / Convert.ToDouble(loadingBar.pb_Loading.Maximum)) * 100, 0).ToString() + "%";
                     }
 
@@ -86,10 +89,12 @@ namespace Ventilations_rapport
                     //Close the file
                     workbook.Close(0, Type.Missing, Type.Missing);
                     Marshal.ReleaseComObject(workbook);
+                    workbook = null;
 
                     //Close and release the excel
                     excel.Quit();
                     Marshal.ReleaseComObject(excel);
+                    excel = null;
 
                     //Close loadingBar
                     loadingBar.Close();
@@ -105,8 +110,11 @@ namespace Ventilations_rapport
             }
             catch
             {
-                // Any failure lands here; Excel and the loading window opened before it are left
-                // open.
+                // Any failure lands here; the workbook, Excel and the loading window still open
+                // are closed.
+                workbook?.Close(0, Type.Missing, Type.Missing);
+                excel?.Quit();
+                loadingBar?.Close();
                 MessageBox.Show("Noget gik galt under forsøget på at generere en liste af aktive sager, prøve igen og kontakt adimistratoren hvis det igen ikke virker.");
             }
         }

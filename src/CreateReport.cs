@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -110,6 +111,9 @@ namespace Ventilations_rapport
         /// </summary>
         public void ExportToExcel(List<int> caseId, DateTime dateFrom, DateTime dateTo)
         {
+            // Declared here, so the catch below can close the workbook and Excel after a failure.
+            Microsoft.Office.Interop.Excel.Application excel = null;
+            Microsoft.Office.Interop.Excel.Workbook book = null;
             try
             {
 
@@ -184,10 +188,10 @@ namespace Ventilations_rapport
 
                     // The template is read from a fixed folder under Program Files (x86). Opening
                     // it fails if the file is not there.
-                    Microsoft.Office.Interop.Excel.Application excel = new Microsoft.Office.Interop.Excel.Application();
+                    excel = new Microsoft.Office.Interop.Excel.Application();
                     string path = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) + @"\Ventilation Rapport\master.xlsx";
                     Microsoft.Office.Interop.Excel.Workbooks books = excel.Workbooks;
-                    Microsoft.Office.Interop.Excel.Workbook book = books.Open(path);
+                    book = books.Open(path);
 
                     Microsoft.Office.Interop.Excel.Worksheet excelWorkSheet = book.ActiveSheet;
 
@@ -223,10 +227,10 @@ namespace Ventilations_rapport
 
                             checkAfMoedeDeltagerList = false;
                             afMoedeDeltagereCount = 0;
-                            // Every report after the first starts on a new page. For example, when
-                            // the second report starts, tempPage is 2, so differenceCount2 becomes
-                            // 68 and its first data line lands on row 91.
-                            if (i > 0)
+                            // Every report after the first one with rows starts on a new page. For
+                            // example, when the second report starts, tempPage is 2, so
+                            // differenceCount2 becomes 68 and its first data line lands on row 91.
+                            if (tempPage > 1)
                             {
 
                                 // The page offset is added to the template rows, so the new page
@@ -571,8 +575,9 @@ namespace Ventilations_rapport
                     excelWorkSheet.Range["AP1:CD62"].Clear();
                     int tempCount2 = 0;
                     // Keeps the first 12 shapes and deletes at most the next 12. The loop stops
-                    // after the 24th shape is visited.
-                    foreach (Excel.Shape tempShape in excelWorkSheet.Shapes)
+                    // after the 24th shape is visited. The shapes are listed before any is
+                    // deleted, so a deletion does not shift the ones still to be visited.
+                    foreach (Excel.Shape tempShape in excelWorkSheet.Shapes.Cast<Excel.Shape>().ToList())
                     {
                         if (tempCount2 > 11)
                         {
@@ -639,9 +644,11 @@ namespace Ventilations_rapport
                     // Passing 0 closes the workbook without saving it again.
                     book.Close(0);
                     Marshal.ReleaseComObject(book);
+                    book = null;
 
                     excel.Quit();
                     Marshal.ReleaseComObject(excel);
+                    excel = null;
 
                     // Opens the saved file with the program Windows associates with .xlsx.
                     System.Diagnostics.Process.Start(Ventilations_rapport.Properties.Settings.Default["reportPath"] + tempfileName);
@@ -650,7 +657,9 @@ namespace Ventilations_rapport
             catch (Exception exc)
             {
                 // Any failure, including Excel or database errors, is shown with its full
-                // exception text.
+                // exception text, after the workbook and Excel still open are closed.
+                book?.Close(0);
+                excel?.Quit();
                 MessageBox.Show(exc.ToString());
             }
         }

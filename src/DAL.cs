@@ -748,7 +748,8 @@ namespace Ventilations_rapport
         /// Removes leading spaces from every floor name in all cases and returns how many rows it
         /// rewrote, as text. Only the space character is stripped, so tabs and trailing spaces
         /// stay. For example, "  3" becomes "3". This matters because CheckFloor compares names
-        /// exactly, so "3" and " 3" would otherwise count as different floors.
+        /// exactly, so "3" and " 3" would otherwise count as different floors. A failed read gives
+        /// null.
         /// </summary>
         public string FixFloorNames()
         {
@@ -756,6 +757,7 @@ namespace Ventilations_rapport
 
             var sqlCommand = new MySqlCommand("select floor_id, floor_name from floor");
             var data = Query(sqlCommand);
+            if (data == null) return null;
 
             foreach (DataRow floor in data.Rows)
             {
@@ -794,11 +796,12 @@ namespace Ventilations_rapport
 
         /// <summary>
         /// Writes a mysqldump of the database to a new timestamped .sql file under the databasePath
-        /// setting. True means the dump process ran to the end without an exception; the tool's
-        /// exit code is not checked.
+        /// setting. True means the dump process ran to the end without an exception and the tool
+        /// exited with code 0.
         /// </summary>
         public bool backup()
         {
+            StreamWriter file = null;
             try
             {
                 // DateTime.Now.ToString() depends on the current culture. ':' and '/' are replaced
@@ -811,7 +814,7 @@ namespace Ventilations_rapport
                 // nothing when the folder already exists.
                 Directory.CreateDirectory(Properties.Settings.Default["databasePath"].ToString());
 
-                StreamWriter file = new StreamWriter(backupFile);
+                file = new StreamWriter(backupFile);
 
                 ProcessStartInfo proc = new ProcessStartInfo();
 
@@ -836,12 +839,15 @@ namespace Ventilations_rapport
                 p.WaitForExit();
 
                 file.Close();
+                int exitCode = p.ExitCode;
                 p.Close();
 
-                return true;
+                return exitCode == 0;
             }
             catch (Exception e)
             {
+                // The backup file is closed here too, so a failure does not leave it open and locked.
+                file?.Close();
                 MessageBox.Show(e.ToString());
                 return false;
             }

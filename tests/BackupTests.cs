@@ -64,6 +64,19 @@ namespace Ventilations_rapport.Tests
             string dump = Directory.GetFiles(databasePath).Except(before).Single();
             Assert.Contains("CREATE TABLE `user`", File.ReadAllText(dump));
             File.Delete(dump);
+
+            // A dump the database refuses is no backup.
+            string connectionString = Properties.Settings.Default["connectionString"].ToString();
+            Properties.Settings.Default["connectionString"] = connectionString.Replace("Pwd=", "Pwd=forkert");
+            try
+            {
+                Assert.False(new BLL().UpdateBackup());
+            }
+            finally
+            {
+                Properties.Settings.Default["connectionString"] = connectionString;
+                foreach (string file in Directory.GetFiles(databasePath).Except(before)) File.Delete(file);
+            }
         }
     }
 }

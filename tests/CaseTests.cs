@@ -64,6 +64,20 @@ namespace Ventilations_rapport.Tests
             Insert("insert into floor(case_id, floor_name, enabled) values(@p0, @p1, true), (@p0, @p2, true)", caseId, "  3", " 4 ");
             Assert.Equal("2", bll.FixFloorNames());
             Assert.Equal(new[] { "2 Ja", "3 Ja", "4  Ja", "10 Ja" }, Floors(caseId));
+
+            // With the database out of reach the read fails: its messages, then null, not an exception.
+            string connectionString = Properties.Settings.Default["connectionString"].ToString();
+            Properties.Settings.Default["connectionString"] = connectionString.Replace("Server=localhost;", "Server=localhost;Port=1;");
+            try
+            {
+                string mended = "";
+                Assert.Equal(2, Dialogs.Answer(() => mended = new BLL().FixFloorNames()).Count);
+                Assert.Null(mended);
+            }
+            finally
+            {
+                Properties.Settings.Default["connectionString"] = connectionString;
+            }
         }
 
         [Fact]

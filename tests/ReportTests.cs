@@ -67,6 +67,22 @@ namespace Ventilations_rapport.Tests
             {
                 File.Delete(saved);
             }
+
+            // A report folder that can't be made, as a file stands there: the same message, and
+            // the loading bar is closed.
+            string file = Path.GetTempFileName();
+            Properties.Settings.Default["reportPath"] = file + "/";
+            try
+            {
+                Assert.Equal(new[] { "Noget gik galt under forsøget på at generere en liste af aktive sager, prøve igen og kontakt adimistratoren hvis det igen ikke virker." },
+                    Dialogs.Answer(() => new CreateActiveCaseReport().CreateReport()));
+                Assert.Empty(Application.OpenForms.OfType<LoadingForm>());
+            }
+            finally
+            {
+                Properties.Settings.Default["reportPath"] = reportPath;
+                File.Delete(file);
+            }
         }
 
         [Fact]

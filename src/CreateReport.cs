@@ -144,11 +144,10 @@ namespace Ventilations_rapport
                 }
                 else
                 {
-                    int tempMaxValue;
+                    int rowCount = 0;
                     LoadingForm lf = new LoadingForm();
                     lf.Show();
                     DataTable dt = new DataTable();
-                    tempMaxValue = 0;
 
                     // Merge adds the rows of every case into one table. Each row of dt is one
                     // report, and its column 0 is passed on as the report id.
@@ -161,10 +160,10 @@ namespace Ventilations_rapport
                     // checked below.
                     for (int i = 0; i < dt.Rows.Count; i++)
                     {
-                        tempMaxValue += bll.GetReportRowCount(Convert.ToInt32(dt.Rows[i][0]));
+                        rowCount += bll.GetReportRowCount(Convert.ToInt32(dt.Rows[i][0]));
                     }
 
-                    lf.pb_Loading.Maximum = tempMaxValue;
+                    lf.pb_Loading.Maximum = rowCount;
                     lf.pb_Loading.Show();
                     lf.pb_Loading.Visible = true;
                     lf.pb_Loading.Step = 1;
@@ -172,13 +171,13 @@ namespace Ventilations_rapport
 
                     // Zero rows means nothing in the range. More than 1000 rows is refused before
                     // Excel is started.
-                    if (tempMaxValue == 0)
+                    if (rowCount == 0)
                     {
                         MessageBox.Show("Disse sagsnummer har ikke noget data med de datoer");
                         lf.Close();
                         return;
                     }
-                    if (tempMaxValue > 1000)
+                    if (rowCount > 1000)
                     {
                         MessageBox.Show("Der er valgt for mange rækker");
                         lf.Close();
@@ -197,15 +196,15 @@ namespace Ventilations_rapport
 
 
 
-                    // differenceCount is the row offset of the current page header and always
-                    // grows by 68 per page. differenceCount2 is the row offset of the current data
-                    // line below row 23. tempPage ends one higher than the number of pages.
+                    // pageOffset is the row offset of the current page header and always
+                    // grows by 68 per page. lineOffset is the row offset of the current data
+                    // line below row 23. nextPage ends one higher than the number of pages.
                     bool checkAfMoedeDeltagerList = false;
                     int afMoedeDeltagereCount = 0;
-                    int differenceCount = 0;
-                    int differenceCount2 = 0;
+                    int pageOffset = 0;
+                    int lineOffset = 0;
                     int pageRowCount = 0;
-                    int tempPage = 1;
+                    int nextPage = 1;
 
                     Microsoft.Office.Interop.Excel.Range excelMainRange = excelWorkSheet.get_Range("A1", "AO62");
                     Microsoft.Office.Interop.Excel.Range excelSecondaryRange = excelWorkSheet.get_Range("AP1", "CD62");
@@ -219,33 +218,33 @@ namespace Ventilations_rapport
 
                     for (int i = 0; i < dt.Rows.Count; i++)
                     {
-                        DataTable dt2 = bll.GetAllReportInfo(Convert.ToInt32(dt.Rows[i][0]));
+                        DataTable reportRows = bll.GetAllReportInfo(Convert.ToInt32(dt.Rows[i][0]));
 
-                        // A report with no rows gets no page, and tempPage does not move for it.
-                        if (dt2.Rows.Count > 0)
+                        // A report with no rows gets no page, and nextPage does not move for it.
+                        if (reportRows.Rows.Count > 0)
                         {
 
                             checkAfMoedeDeltagerList = false;
                             afMoedeDeltagereCount = 0;
                             // Every report after the first one with rows starts on a new page. For
-                            // example, when the second report starts, tempPage is 2, so
-                            // differenceCount2 becomes 68 and its first data line lands on row 91.
-                            if (tempPage > 1)
+                            // example, when the second report starts, nextPage is 2, so
+                            // lineOffset becomes 68 and its first data line lands on row 91.
+                            if (nextPage > 1)
                             {
 
                                 // The page offset is added to the template rows, so the new page
                                 // starts 68 rows below the previous one.
-                                Microsoft.Office.Interop.Excel.Range ess2 = excelWorkSheet.get_Range("A" + (69 + (differenceCount)).ToString(), "AO" + (111 + (differenceCount)).ToString());
-                                excelSecondaryRange.Copy(ess2);
+                                Microsoft.Office.Interop.Excel.Range newPageRange = excelWorkSheet.get_Range("A" + (69 + (pageOffset)).ToString(), "AO" + (111 + (pageOffset)).ToString());
+                                excelSecondaryRange.Copy(newPageRange);
                                 pageRowCount = 0;
-                                differenceCount += 68;
+                                pageOffset += 68;
 
-                                differenceCount2 = (tempPage - 1) * 68;
+                                lineOffset = (nextPage - 1) * 68;
 
 
                             }
-                            tempPage++;
-                            foreach (DataRow ev in dt2.Rows)
+                            nextPage++;
+                            foreach (DataRow ev in reportRows.Rows)
                             {
 
                                 lf.pb_Loading.Value += 1;
@@ -254,14 +253,14 @@ namespace Ventilations_rapport
                                 // the attendee list restarts on that page.
                                 if (pageRowCount == 40)
                                 {
-                                    tempPage++;
-                                    Microsoft.Office.Interop.Excel.Range ess2 = excelWorkSheet.get_Range("A" + (69 + (differenceCount)).ToString(), "AO" + (111 + (differenceCount)).ToString());
-                                    excelSecondaryRange.Copy(ess2);
-                                    differenceCount += 68;
-                                    // At this point differenceCount2 already holds the 40 lines
+                                    nextPage++;
+                                    Microsoft.Office.Interop.Excel.Range newPageRange = excelWorkSheet.get_Range("A" + (69 + (pageOffset)).ToString(), "AO" + (111 + (pageOffset)).ToString());
+                                    excelSecondaryRange.Copy(newPageRange);
+                                    pageOffset += 68;
+                                    // At this point lineOffset already holds the 40 lines
                                     // just written, so adding 28 moves it to row 23 of the new
                                     // page.
-                                    differenceCount2 += 28;
+                                    lineOffset += 28;
                                     pageRowCount = 0;
                                     checkAfMoedeDeltagerList = false;
                                     afMoedeDeltagereCount = 0;
@@ -269,103 +268,103 @@ namespace Ventilations_rapport
                                 // The header cells are written again for every data line with the
                                 // same values from dt.Rows[i]. Setting the text format first keeps
                                 // Excel from converting the values.
-                                excelWorkSheet.Cells[2 + differenceCount, 3].NumberFormat = "@";
-                                excelWorkSheet.Cells[2 + differenceCount, 3] = dt.Rows[i][1];
-                                excelWorkSheet.Cells[2 + differenceCount, 6].NumberFormat = "@";
-                                excelWorkSheet.Cells[2 + differenceCount, 6] = dt.Rows[i][2];
-                                excelWorkSheet.Cells[1 + differenceCount, 3].NumberFormat = "@";
-                                excelWorkSheet.Cells[1 + differenceCount, 3] = dt.Rows[i][3];
-                                int tempNumber = 1 + differenceCount;
+                                excelWorkSheet.Cells[2 + pageOffset, 3].NumberFormat = "@";
+                                excelWorkSheet.Cells[2 + pageOffset, 3] = dt.Rows[i][1];
+                                excelWorkSheet.Cells[2 + pageOffset, 6].NumberFormat = "@";
+                                excelWorkSheet.Cells[2 + pageOffset, 6] = dt.Rows[i][2];
+                                excelWorkSheet.Cells[1 + pageOffset, 3].NumberFormat = "@";
+                                excelWorkSheet.Cells[1 + pageOffset, 3] = dt.Rows[i][3];
+                                int headerRow = 1 + pageOffset;
                                 // Row 1 has no break above it. Every later page gets a break at
                                 // its header row, and the break is added once for each line on
                                 // that page.
-                                if (tempNumber > 1)
+                                if (headerRow > 1)
                                 {
-                                    Excel.Range tempPageBreakRange = excelWorkSheet.Range["A" + (tempNumber).ToString()];
-                                    excelWorkSheet.HPageBreaks.Add(tempPageBreakRange);
+                                    Excel.Range pageBreakRange = excelWorkSheet.Range["A" + (headerRow).ToString()];
+                                    excelWorkSheet.HPageBreaks.Add(pageBreakRange);
                                 }
-                                excelWorkSheet.Cells[3 + differenceCount, 3].NumberFormat = "@";
-                                excelWorkSheet.Cells[3 + differenceCount, 3] = dt.Rows[i][4];
-                                excelWorkSheet.Cells[3 + differenceCount, 6].NumberFormat = "@";
-                                excelWorkSheet.Cells[3 + differenceCount, 6] = dt.Rows[i][5];
-                                excelWorkSheet.Cells[4 + differenceCount, 3].NumberFormat = "@";
-                                excelWorkSheet.Cells[4 + differenceCount, 3] = dt.Rows[i][6];
-                                excelWorkSheet.Cells[4 + differenceCount, 6].NumberFormat = "@";
-                                excelWorkSheet.Cells[4 + differenceCount, 6] = dt.Rows[i][7];
-                                excelWorkSheet.Cells[3 + differenceCount, 13].NumberFormat = "@";
-                                excelWorkSheet.Cells[3 + differenceCount, 13] = dt.Rows[i][8];
-                                excelWorkSheet.Cells[3 + differenceCount, 19].NumberFormat = "@";
-                                excelWorkSheet.Cells[3 + differenceCount, 19] = dt.Rows[i][9];
-                                excelWorkSheet.Cells[1 + differenceCount, 9].NumberFormat = "@";
-                                excelWorkSheet.Cells[1 + differenceCount, 9] = dt.Rows[i][10];
-                                excelWorkSheet.Cells[1 + differenceCount, 14].NumberFormat = "@";
-                                excelWorkSheet.Cells[1 + differenceCount, 14] = dt.Rows[i][11];
-                                excelWorkSheet.Cells[4 + differenceCount, 12].NumberFormat = "@";
-                                excelWorkSheet.Cells[4 + differenceCount, 12] = dt.Rows[i][12];
-                                excelWorkSheet.Cells[23 + differenceCount2, 1].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 1] = ev[0];
+                                excelWorkSheet.Cells[3 + pageOffset, 3].NumberFormat = "@";
+                                excelWorkSheet.Cells[3 + pageOffset, 3] = dt.Rows[i][4];
+                                excelWorkSheet.Cells[3 + pageOffset, 6].NumberFormat = "@";
+                                excelWorkSheet.Cells[3 + pageOffset, 6] = dt.Rows[i][5];
+                                excelWorkSheet.Cells[4 + pageOffset, 3].NumberFormat = "@";
+                                excelWorkSheet.Cells[4 + pageOffset, 3] = dt.Rows[i][6];
+                                excelWorkSheet.Cells[4 + pageOffset, 6].NumberFormat = "@";
+                                excelWorkSheet.Cells[4 + pageOffset, 6] = dt.Rows[i][7];
+                                excelWorkSheet.Cells[3 + pageOffset, 13].NumberFormat = "@";
+                                excelWorkSheet.Cells[3 + pageOffset, 13] = dt.Rows[i][8];
+                                excelWorkSheet.Cells[3 + pageOffset, 19].NumberFormat = "@";
+                                excelWorkSheet.Cells[3 + pageOffset, 19] = dt.Rows[i][9];
+                                excelWorkSheet.Cells[1 + pageOffset, 9].NumberFormat = "@";
+                                excelWorkSheet.Cells[1 + pageOffset, 9] = dt.Rows[i][10];
+                                excelWorkSheet.Cells[1 + pageOffset, 14].NumberFormat = "@";
+                                excelWorkSheet.Cells[1 + pageOffset, 14] = dt.Rows[i][11];
+                                excelWorkSheet.Cells[4 + pageOffset, 12].NumberFormat = "@";
+                                excelWorkSheet.Cells[4 + pageOffset, 12] = dt.Rows[i][12];
+                                excelWorkSheet.Cells[23 + lineOffset, 1].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 1] = ev[0];
                                 // A time of exactly midnight is treated as empty and leaves the
                                 // cell blank.
                                 if (ev[1].ToString() != "00:00:00")
                                 {
-                                    excelWorkSheet.Cells[23 + differenceCount2, 2].NumberFormat = "@";
-                                    excelWorkSheet.Cells[23 + differenceCount2, 2] = ev[1];
+                                    excelWorkSheet.Cells[23 + lineOffset, 2].NumberFormat = "@";
+                                    excelWorkSheet.Cells[23 + lineOffset, 2] = ev[1];
                                 }
-                                excelWorkSheet.Cells[23 + differenceCount2, 3].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 3] = ev[2];
-                                excelWorkSheet.Cells[23 + differenceCount2, 4].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 4] = ev[3];
-                                excelWorkSheet.Cells[23 + differenceCount2, 5].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 5] = ev[4];
-                                excelWorkSheet.Cells[23 + differenceCount2, 6].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 6] = ev[5];
-                                excelWorkSheet.Cells[23 + differenceCount2, 7].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 7] = ev[6];
-                                excelWorkSheet.Cells[23 + differenceCount2, 8].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 8] = ev[7];
-                                excelWorkSheet.Cells[23 + differenceCount2, 9].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 9] = ev[8];
+                                excelWorkSheet.Cells[23 + lineOffset, 3].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 3] = ev[2];
+                                excelWorkSheet.Cells[23 + lineOffset, 4].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 4] = ev[3];
+                                excelWorkSheet.Cells[23 + lineOffset, 5].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 5] = ev[4];
+                                excelWorkSheet.Cells[23 + lineOffset, 6].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 6] = ev[5];
+                                excelWorkSheet.Cells[23 + lineOffset, 7].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 7] = ev[6];
+                                excelWorkSheet.Cells[23 + lineOffset, 8].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 8] = ev[7];
+                                excelWorkSheet.Cells[23 + lineOffset, 9].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 9] = ev[8];
                                 // Yes/no columns use a pair of cells: false puts an "x" in the
                                 // left one, true in the right one. DBNull leaves both empty.
                                 if (ev[9] != DBNull.Value)
                                 {
                                     if (!Convert.ToBoolean(ev[9]))
                                     {
-                                        excelWorkSheet.Cells[23 + differenceCount2, 10].NumberFormat = "@";
-                                        excelWorkSheet.Cells[23 + differenceCount2, 10] = "x";
+                                        excelWorkSheet.Cells[23 + lineOffset, 10].NumberFormat = "@";
+                                        excelWorkSheet.Cells[23 + lineOffset, 10] = "x";
                                     }
                                     else
                                     {
-                                        excelWorkSheet.Cells[23 + differenceCount2, 11].NumberFormat = "@";
-                                        excelWorkSheet.Cells[23 + differenceCount2, 11] = "x";
+                                        excelWorkSheet.Cells[23 + lineOffset, 11].NumberFormat = "@";
+                                        excelWorkSheet.Cells[23 + lineOffset, 11] = "x";
                                     }
 
                                 }
-                                excelWorkSheet.Cells[23 + differenceCount2, 12].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 12] = ev[10];
-                                excelWorkSheet.Cells[23 + differenceCount2, 13].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 13] = ev[11];
-                                excelWorkSheet.Cells[23 + differenceCount2, 14].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 14] = ev[12];
-                                excelWorkSheet.Cells[23 + differenceCount2, 15].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 15] = ev[13];
-                                excelWorkSheet.Cells[23 + differenceCount2, 16].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 16] = ev[14];
-                                excelWorkSheet.Cells[23 + differenceCount2, 17].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 17] = ev[15];
-                                excelWorkSheet.Cells[23 + differenceCount2, 18].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 18] = ev[16];
+                                excelWorkSheet.Cells[23 + lineOffset, 12].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 12] = ev[10];
+                                excelWorkSheet.Cells[23 + lineOffset, 13].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 13] = ev[11];
+                                excelWorkSheet.Cells[23 + lineOffset, 14].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 14] = ev[12];
+                                excelWorkSheet.Cells[23 + lineOffset, 15].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 15] = ev[13];
+                                excelWorkSheet.Cells[23 + lineOffset, 16].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 16] = ev[14];
+                                excelWorkSheet.Cells[23 + lineOffset, 17].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 17] = ev[15];
+                                excelWorkSheet.Cells[23 + lineOffset, 18].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 18] = ev[16];
                                 if (ev[17] != DBNull.Value)
                                 {
                                     if (!Convert.ToBoolean(ev[17]))
                                     {
-                                        excelWorkSheet.Cells[23 + differenceCount2, 19].NumberFormat = "@";
-                                        excelWorkSheet.Cells[23 + differenceCount2, 19] = "x";
+                                        excelWorkSheet.Cells[23 + lineOffset, 19].NumberFormat = "@";
+                                        excelWorkSheet.Cells[23 + lineOffset, 19] = "x";
                                     }
                                     else
                                     {
-                                        excelWorkSheet.Cells[23 + differenceCount2, 20].NumberFormat = "@";
-                                        excelWorkSheet.Cells[23 + differenceCount2, 20] = "x";
+                                        excelWorkSheet.Cells[23 + lineOffset, 20].NumberFormat = "@";
+                                        excelWorkSheet.Cells[23 + lineOffset, 20] = "x";
                                     }
 
                                 }
@@ -373,13 +372,13 @@ namespace Ventilations_rapport
                                 {
                                     if (!Convert.ToBoolean(ev[18]))
                                     {
-                                        excelWorkSheet.Cells[23 + differenceCount2, 21].NumberFormat = "@";
-                                        excelWorkSheet.Cells[23 + differenceCount2, 21] = "x";
+                                        excelWorkSheet.Cells[23 + lineOffset, 21].NumberFormat = "@";
+                                        excelWorkSheet.Cells[23 + lineOffset, 21] = "x";
                                     }
                                     else
                                     {
-                                        excelWorkSheet.Cells[23 + differenceCount2, 22].NumberFormat = "@";
-                                        excelWorkSheet.Cells[23 + differenceCount2, 22] = "x";
+                                        excelWorkSheet.Cells[23 + lineOffset, 22].NumberFormat = "@";
+                                        excelWorkSheet.Cells[23 + lineOffset, 22] = "x";
                                     }
 
                                 }
@@ -389,66 +388,66 @@ namespace Ventilations_rapport
                                 {
                                     if (Convert.ToInt32(ev[19]) == 1)
                                     {
-                                        excelWorkSheet.Cells[23 + differenceCount2, 23].NumberFormat = "@";
-                                        excelWorkSheet.Cells[23 + differenceCount2, 23] = "x";
+                                        excelWorkSheet.Cells[23 + lineOffset, 23].NumberFormat = "@";
+                                        excelWorkSheet.Cells[23 + lineOffset, 23] = "x";
                                     }
                                     else if (Convert.ToInt32(ev[19]) == 2)
                                     {
-                                        excelWorkSheet.Cells[23 + differenceCount2, 24].NumberFormat = "@";
-                                        excelWorkSheet.Cells[23 + differenceCount2, 24] = "x";
+                                        excelWorkSheet.Cells[23 + lineOffset, 24].NumberFormat = "@";
+                                        excelWorkSheet.Cells[23 + lineOffset, 24] = "x";
                                     }
                                     else if (Convert.ToInt32(ev[19]) == 3)
                                     {
-                                        excelWorkSheet.Cells[23 + differenceCount2, 25].NumberFormat = "@";
-                                        excelWorkSheet.Cells[23 + differenceCount2, 25] = "x";
+                                        excelWorkSheet.Cells[23 + lineOffset, 25].NumberFormat = "@";
+                                        excelWorkSheet.Cells[23 + lineOffset, 25] = "x";
                                     }
                                 }
-                                excelWorkSheet.Cells[23 + differenceCount2, 26].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 26] = ev[20];
-                                excelWorkSheet.Cells[23 + differenceCount2, 27].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 27] = ev[21];
-                                excelWorkSheet.Cells[23 + differenceCount2, 28].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 28] = ev[22];
-                                excelWorkSheet.Cells[23 + differenceCount2, 29].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 29] = ev[23];
-                                excelWorkSheet.Cells[23 + differenceCount2, 30].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 30] = ev[24];
-                                excelWorkSheet.Cells[23 + differenceCount2, 31].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 31] = ev[25];
-                                excelWorkSheet.Cells[23 + differenceCount2, 32].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 32] = ev[26];
+                                excelWorkSheet.Cells[23 + lineOffset, 26].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 26] = ev[20];
+                                excelWorkSheet.Cells[23 + lineOffset, 27].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 27] = ev[21];
+                                excelWorkSheet.Cells[23 + lineOffset, 28].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 28] = ev[22];
+                                excelWorkSheet.Cells[23 + lineOffset, 29].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 29] = ev[23];
+                                excelWorkSheet.Cells[23 + lineOffset, 30].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 30] = ev[24];
+                                excelWorkSheet.Cells[23 + lineOffset, 31].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 31] = ev[25];
+                                excelWorkSheet.Cells[23 + lineOffset, 32].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 32] = ev[26];
                                 if (ev[27] != DBNull.Value)
                                 {
                                     if (!Convert.ToBoolean(ev[27]))
                                     {
-                                        excelWorkSheet.Cells[23 + differenceCount2, 33].NumberFormat = "@";
-                                        excelWorkSheet.Cells[23 + differenceCount2, 33] = "x";
+                                        excelWorkSheet.Cells[23 + lineOffset, 33].NumberFormat = "@";
+                                        excelWorkSheet.Cells[23 + lineOffset, 33] = "x";
                                     }
                                     else
                                     {
-                                        excelWorkSheet.Cells[23 + differenceCount2, 34].NumberFormat = "@";
-                                        excelWorkSheet.Cells[23 + differenceCount2, 34] = "x";
+                                        excelWorkSheet.Cells[23 + lineOffset, 34].NumberFormat = "@";
+                                        excelWorkSheet.Cells[23 + lineOffset, 34] = "x";
                                     }
                                 }
                                 if (ev[28] != DBNull.Value)
                                 {
                                     if (!Convert.ToBoolean(ev[28]))
                                     {
-                                        excelWorkSheet.Cells[23 + differenceCount2, 35].NumberFormat = "@";
-                                        excelWorkSheet.Cells[23 + differenceCount2, 35] = "x";
+                                        excelWorkSheet.Cells[23 + lineOffset, 35].NumberFormat = "@";
+                                        excelWorkSheet.Cells[23 + lineOffset, 35] = "x";
                                     }
                                     else
                                     {
-                                        excelWorkSheet.Cells[23 + differenceCount2, 36].NumberFormat = "@";
-                                        excelWorkSheet.Cells[23 + differenceCount2, 36] = "x";
+                                        excelWorkSheet.Cells[23 + lineOffset, 36].NumberFormat = "@";
+                                        excelWorkSheet.Cells[23 + lineOffset, 36] = "x";
                                     }
                                 }
-                                excelWorkSheet.Cells[23 + differenceCount2, 37].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 37] = ev[29];
-                                excelWorkSheet.Cells[23 + differenceCount2, 38].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 38] = ev[30];
-                                excelWorkSheet.Cells[23 + differenceCount2, 39].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 39] = ev[31];
+                                excelWorkSheet.Cells[23 + lineOffset, 37].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 37] = ev[29];
+                                excelWorkSheet.Cells[23 + lineOffset, 38].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 38] = ev[30];
+                                excelWorkSheet.Cells[23 + lineOffset, 39].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 39] = ev[31];
                                 // Entries with non-empty text are grouped into cells on header row
                                 // 6 by count: the first 10 go to column 1, the next 10 to column
                                 // 6, the next 10 to column 15, and all the rest to column 25.
@@ -462,12 +461,12 @@ namespace Ventilations_rapport
                                         // new line.
                                         if (checkAfMoedeDeltagerList == false)
                                         {
-                                            excelWorkSheet.Cells[6 + differenceCount, 1] = ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
+                                            excelWorkSheet.Cells[6 + pageOffset, 1] = ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
                                             checkAfMoedeDeltagerList = true;
                                         }
                                         else
                                         {
-                                            excelWorkSheet.Cells[6 + differenceCount, 1].Value = (excelWorkSheet.Cells[6 + differenceCount, 1]).Value + "\n" + ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
+                                            excelWorkSheet.Cells[6 + pageOffset, 1].Value = (excelWorkSheet.Cells[6 + pageOffset, 1]).Value + "\n" + ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
                                         }
                                         // Clearing the flag at counts 10, 20 and 30, when a column
                                         // is full, means the next column starts with its own first
@@ -482,12 +481,12 @@ namespace Ventilations_rapport
                                         afMoedeDeltagereCount++;
                                         if (checkAfMoedeDeltagerList == false)
                                         {
-                                            excelWorkSheet.Cells[6 + differenceCount, 6] = ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
+                                            excelWorkSheet.Cells[6 + pageOffset, 6] = ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
                                             checkAfMoedeDeltagerList = true;
                                         }
                                         else
                                         {
-                                            excelWorkSheet.Cells[6 + differenceCount, 6].Value = (excelWorkSheet.Cells[6 + differenceCount, 6]).Value + "\n" + ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
+                                            excelWorkSheet.Cells[6 + pageOffset, 6].Value = (excelWorkSheet.Cells[6 + pageOffset, 6]).Value + "\n" + ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
                                         }
                                         if (afMoedeDeltagereCount == 20)
                                         {
@@ -499,12 +498,12 @@ namespace Ventilations_rapport
                                         afMoedeDeltagereCount++;
                                         if (checkAfMoedeDeltagerList == false)
                                         {
-                                            excelWorkSheet.Cells[6 + differenceCount, 15] = ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
+                                            excelWorkSheet.Cells[6 + pageOffset, 15] = ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
                                             checkAfMoedeDeltagerList = true;
                                         }
                                         else
                                         {
-                                            excelWorkSheet.Cells[6 + differenceCount, 15].Value = (excelWorkSheet.Cells[6 + differenceCount, 15]).Value + "\n" + ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
+                                            excelWorkSheet.Cells[6 + pageOffset, 15].Value = (excelWorkSheet.Cells[6 + pageOffset, 15]).Value + "\n" + ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
                                         }
                                         if (afMoedeDeltagereCount == 30)
                                         {
@@ -516,12 +515,12 @@ namespace Ventilations_rapport
                                         afMoedeDeltagereCount++;
                                         if (checkAfMoedeDeltagerList == false)
                                         {
-                                            excelWorkSheet.Cells[6 + differenceCount, 25] = ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
+                                            excelWorkSheet.Cells[6 + pageOffset, 25] = ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
                                             checkAfMoedeDeltagerList = true;
                                         }
                                         else
                                         {
-                                            excelWorkSheet.Cells[6 + differenceCount, 25].Value = (excelWorkSheet.Cells[6 + differenceCount, 25]).Value + "\n" + ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
+                                            excelWorkSheet.Cells[6 + pageOffset, 25].Value = (excelWorkSheet.Cells[6 + pageOffset, 25]).Value + "\n" + ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
                                         }
                                     }
                                 }
@@ -531,43 +530,43 @@ namespace Ventilations_rapport
 
 
                                 // This format is set after the text is written.
-                                excelWorkSheet.Cells[6 + differenceCount, 1].NumberFormat = "@";
-                                excelWorkSheet.Cells[6 + differenceCount, 6].NumberFormat = "@";
-                                excelWorkSheet.Cells[6 + differenceCount, 15].NumberFormat = "@";
-                                excelWorkSheet.Cells[6 + differenceCount, 25].NumberFormat = "@";
+                                excelWorkSheet.Cells[6 + pageOffset, 1].NumberFormat = "@";
+                                excelWorkSheet.Cells[6 + pageOffset, 6].NumberFormat = "@";
+                                excelWorkSheet.Cells[6 + pageOffset, 15].NumberFormat = "@";
+                                excelWorkSheet.Cells[6 + pageOffset, 25].NumberFormat = "@";
                                 // Prints "Ja" or "Nej". DBNull leaves the cell blank.
                                 if (ev[33] != DBNull.Value)
                                 {
                                     if (!Convert.ToBoolean(ev[33]))
                                     {
 
-                                        excelWorkSheet.Cells[23 + differenceCount2, 40].NumberFormat = "@";
-                                        excelWorkSheet.Cells[23 + differenceCount2, 40] = "Nej";
+                                        excelWorkSheet.Cells[23 + lineOffset, 40].NumberFormat = "@";
+                                        excelWorkSheet.Cells[23 + lineOffset, 40] = "Nej";
                                     }
                                     else
                                     {
-                                        excelWorkSheet.Cells[23 + differenceCount2, 40].NumberFormat = "@";
-                                        excelWorkSheet.Cells[23 + differenceCount2, 40] = "Ja";
+                                        excelWorkSheet.Cells[23 + lineOffset, 40].NumberFormat = "@";
+                                        excelWorkSheet.Cells[23 + lineOffset, 40] = "Ja";
                                     }
 
                                 }
-                                excelWorkSheet.Cells[23 + differenceCount2, 41].NumberFormat = "@";
-                                excelWorkSheet.Cells[23 + differenceCount2, 41] = ev[34];
+                                excelWorkSheet.Cells[23 + lineOffset, 41].NumberFormat = "@";
+                                excelWorkSheet.Cells[23 + lineOffset, 41] = ev[34];
                                 // Both counters move once for each written line. They drive the
                                 // next line's row and the 40-line page limit.
-                                differenceCount2 += 1;
+                                lineOffset += 1;
                                 pageRowCount += 1;
                             }
 
                         }
                     }
 
-                    // Writes "n af total" in row 4, column 22, of each page. tempPage - 1 is the
-                    // page count because tempPage starts at 1.
-                    for (int i = 0; i < tempPage - 1; i++)
+                    // Writes "n af total" in row 4, column 22, of each page. nextPage - 1 is the
+                    // page count because nextPage starts at 1.
+                    for (int i = 0; i < nextPage - 1; i++)
                     {
                         excelWorkSheet.Cells[4 + (i * 68), 22].NumberFormat = "@";
-                        excelWorkSheet.Cells[4 + (i * 68), 22] = (i + 1).ToString() + " af " + (tempPage - 1).ToString();
+                        excelWorkSheet.Cells[4 + (i * 68), 22] = (i + 1).ToString() + " af " + (nextPage - 1).ToString();
                     }
                     lf.Close();
 

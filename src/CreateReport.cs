@@ -451,7 +451,7 @@ namespace Ventilations_rapport
                                 // Entries with non-empty text are grouped into cells on header row
                                 // 6 by count: the first 10 go to column 1, the next 10 to column
                                 // 6, the next 10 to column 15, and all the rest to column 25.
-                                if (System.Convert.ToString(ev[32]) != "")
+                                if (Convert.ToString(ev[32]) != "")
                                 {
                                     if (afMoedeDeltagereCount < 10)
                                     {
@@ -461,12 +461,12 @@ namespace Ventilations_rapport
                                         // new line.
                                         if (checkAfMoedeDeltagerList == false)
                                         {
-                                            excelWorkSheet.Cells[6 + pageOffset, 1] = ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
+                                            excelWorkSheet.Cells[6 + pageOffset, 1] = ev[0].ToString() + ": " + Convert.ToString(ev[32]);
                                             checkAfMoedeDeltagerList = true;
                                         }
                                         else
                                         {
-                                            excelWorkSheet.Cells[6 + pageOffset, 1].Value = (excelWorkSheet.Cells[6 + pageOffset, 1]).Value + "\n" + ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
+                                            excelWorkSheet.Cells[6 + pageOffset, 1].Value = (excelWorkSheet.Cells[6 + pageOffset, 1]).Value + "\n" + ev[0].ToString() + ": " + Convert.ToString(ev[32]);
                                         }
                                         // Clearing the flag at counts 10, 20 and 30, when a column
                                         // is full, means the next column starts with its own first
@@ -481,12 +481,12 @@ namespace Ventilations_rapport
                                         afMoedeDeltagereCount++;
                                         if (checkAfMoedeDeltagerList == false)
                                         {
-                                            excelWorkSheet.Cells[6 + pageOffset, 6] = ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
+                                            excelWorkSheet.Cells[6 + pageOffset, 6] = ev[0].ToString() + ": " + Convert.ToString(ev[32]);
                                             checkAfMoedeDeltagerList = true;
                                         }
                                         else
                                         {
-                                            excelWorkSheet.Cells[6 + pageOffset, 6].Value = (excelWorkSheet.Cells[6 + pageOffset, 6]).Value + "\n" + ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
+                                            excelWorkSheet.Cells[6 + pageOffset, 6].Value = (excelWorkSheet.Cells[6 + pageOffset, 6]).Value + "\n" + ev[0].ToString() + ": " + Convert.ToString(ev[32]);
                                         }
                                         if (afMoedeDeltagereCount == 20)
                                         {
@@ -498,12 +498,12 @@ namespace Ventilations_rapport
                                         afMoedeDeltagereCount++;
                                         if (checkAfMoedeDeltagerList == false)
                                         {
-                                            excelWorkSheet.Cells[6 + pageOffset, 15] = ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
+                                            excelWorkSheet.Cells[6 + pageOffset, 15] = ev[0].ToString() + ": " + Convert.ToString(ev[32]);
                                             checkAfMoedeDeltagerList = true;
                                         }
                                         else
                                         {
-                                            excelWorkSheet.Cells[6 + pageOffset, 15].Value = (excelWorkSheet.Cells[6 + pageOffset, 15]).Value + "\n" + ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
+                                            excelWorkSheet.Cells[6 + pageOffset, 15].Value = (excelWorkSheet.Cells[6 + pageOffset, 15]).Value + "\n" + ev[0].ToString() + ": " + Convert.ToString(ev[32]);
                                         }
                                         if (afMoedeDeltagereCount == 30)
                                         {
@@ -515,12 +515,12 @@ namespace Ventilations_rapport
                                         afMoedeDeltagereCount++;
                                         if (checkAfMoedeDeltagerList == false)
                                         {
-                                            excelWorkSheet.Cells[6 + pageOffset, 25] = ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
+                                            excelWorkSheet.Cells[6 + pageOffset, 25] = ev[0].ToString() + ": " + Convert.ToString(ev[32]);
                                             checkAfMoedeDeltagerList = true;
                                         }
                                         else
                                         {
-                                            excelWorkSheet.Cells[6 + pageOffset, 25].Value = (excelWorkSheet.Cells[6 + pageOffset, 25]).Value + "\n" + ev[0].ToString() + ": " + System.Convert.ToString(ev[32]);
+                                            excelWorkSheet.Cells[6 + pageOffset, 25].Value = (excelWorkSheet.Cells[6 + pageOffset, 25]).Value + "\n" + ev[0].ToString() + ": " + Convert.ToString(ev[32]);
                                         }
                                     }
                                 }
@@ -572,68 +572,68 @@ namespace Ventilations_rapport
 
                     //Dette delete alt efter  a4 siden
                     excelWorkSheet.Range["AP1:CD62"].Clear();
-                    int tempCount2 = 0;
+                    int shapeCount = 0;
                     // Keeps the first 12 shapes and deletes at most the next 12. The loop stops
                     // after the 24th shape is visited. The shapes are listed before any is
                     // deleted, so a deletion does not shift the ones still to be visited.
-                    foreach (Excel.Shape tempShape in excelWorkSheet.Shapes.Cast<Excel.Shape>().ToList())
+                    foreach (Excel.Shape shape in excelWorkSheet.Shapes.Cast<Excel.Shape>().ToList())
                     {
-                        if (tempCount2 > 11)
+                        if (shapeCount > 11)
                         {
-                            tempShape.Delete();
+                            shape.Delete();
                         }
-                        tempCount2++;
-                        if (tempCount2 == 24)
+                        shapeCount++;
+                        if (shapeCount == 24)
                         {
                             break;
                         }
                     }
 
-                    string tempfileName = "";
+                    string fileName = "";
                     DataTable dtCases = new DataTable();
                     for (int i = 0; i < caseId.Count; i++)
                     {
                         dtCases.Merge(bll.GetCaseWithDate(caseId[i], dateFrom, dateTo));
                     }
 
-                    bool tempFirstCase = true;
-                    foreach (DataRow tempRow in dtCases.Rows)
+                    bool firstCase = true;
+                    foreach (DataRow caseRow in dtCases.Rows)
                     {
                         // The length is checked before a name is appended, so the final name can
                         // exceed 100 characters by one entry.
-                        if (tempfileName.Length >= 100)
+                        if (fileName.Length >= 100)
                         {
                             break;
                         }
-                        if (tempFirstCase)
+                        if (firstCase)
                         {
-                            tempFirstCase = false;
+                            firstCase = false;
                         }
                         else
                         {
-                            tempfileName += " + ";
+                            fileName += " + ";
                         }
 
                         // Each case adds "column0(column1)" to the name, joined by " + ".
-                        tempfileName += Convert.ToString(tempRow[0]) + "(" + Convert.ToString(tempRow[1]) + ")";
+                        fileName += Convert.ToString(caseRow[0]) + "(" + Convert.ToString(caseRow[1]) + ")";
 
                     }
                     // Remembers the stem length so the numbered suffix replaces ".xlsx" and any
                     // earlier suffix. For example, "A(1).xlsx" becomes "A(1) (1).xlsx", and then
                     // "A(1) (2).xlsx".
-                    int tfnl = tempfileName.Length;
-                    tempfileName += ".xlsx";
+                    int stemLength = fileName.Length;
+                    fileName += ".xlsx";
                     int countFile = 1;
                     //Checker om file exists, og giver den en nummerering i parenthese.
-                    while (File.Exists(Ventilations_rapport.Properties.Settings.Default["reportPath"] + tempfileName))
+                    while (File.Exists(Properties.Settings.Default["reportPath"] + fileName))
                     {
-                        tempfileName = tempfileName.Substring(0, tfnl) + " (" + countFile + ").xlsx";
+                        fileName = fileName.Substring(0, stemLength) + " (" + countFile + ").xlsx";
                         countFile++;
                     }
 
                     // The template is opened from its fixed path and only ever saved under the new
                     // name through SaveAs.
-                    book.SaveAs(Ventilations_rapport.Properties.Settings.Default["reportPath"] + tempfileName);
+                    book.SaveAs(Properties.Settings.Default["reportPath"] + fileName);
 
                     // COM references are released and Excel quits so no Excel process stays
                     // running after the report is done.
@@ -650,7 +650,7 @@ namespace Ventilations_rapport
                     excel = null;
 
                     // Opens the saved file with the program Windows associates with .xlsx.
-                    System.Diagnostics.Process.Start(Ventilations_rapport.Properties.Settings.Default["reportPath"] + tempfileName);
+                    System.Diagnostics.Process.Start(Properties.Settings.Default["reportPath"] + fileName);
                 }
             }
             catch (Exception exc)

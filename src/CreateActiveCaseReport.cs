@@ -25,14 +25,14 @@ namespace Ventilations_rapport
                 //Check if report is found, and them make the report
                 if (File.Exists(path))
                 {
-                    DataTable activCases = dal.GetActiveCasesWithUser();
+                    DataTable activeCases = dal.GetActiveCasesWithUser();
 
                     //Set loading bar
                     loadingBar = new LoadingForm();
                     loadingBar.Show();
                     // With no active cases Maximum is 0, the loop is skipped and an empty report
                     // is still saved and opened.
-                    loadingBar.pb_Loading.Maximum = activCases.Rows.Count;
+                    loadingBar.pb_Loading.Maximum = activeCases.Rows.Count;
                     loadingBar.pb_Loading.Step = 1;
                     loadingBar.pb_Loading.Value = 0;
                     loadingBar.pb_Loading.Show();
@@ -48,7 +48,7 @@ namespace Ventilations_rapport
                     int x = 0;
                     // Row 1 of the template is left untouched; data starts at row 2, one row per
                     // case, using the first five columns of each result row.
-                    foreach (DataRow dr in activCases.Rows)
+                    foreach (DataRow dr in activeCases.Rows)
                     {
                         // Text format is set before the value is written, so the five columns keep
                         // leading zeros and are not turned into numbers or dates.
@@ -77,10 +77,10 @@ namespace Ventilations_rapport
                     }
 
                     //Save report as
-                    string worksheetName = "Sag liste " + System.DateTime.Now.ToString().Replace("/", "-").Replace(":", ".") + ".xlsx";
+                    string fileName = "Sag liste " + DateTime.Now.ToString().Replace("/", "-").Replace(":", ".") + ".xlsx";
                     // The folder setting is joined to the name as it stands, so it must end with a
                     // path separator.
-                    workbook.SaveAs(Properties.Settings.Default["reportPath"] + worksheetName);
+                    workbook.SaveAs(Properties.Settings.Default["reportPath"] + fileName);
 
                     //Release excel sheets
                     Marshal.ReleaseComObject(worksheet);
@@ -100,7 +100,7 @@ namespace Ventilations_rapport
                     loadingBar.Close();
 
                     //Open the excel, once compleat
-                    Process.Start(Properties.Settings.Default["reportPath"] + worksheetName);
+                    Process.Start(Properties.Settings.Default["reportPath"] + fileName);
                 }
                 //File was not fount show error message
                 else

@@ -84,7 +84,7 @@ namespace Ventilations_rapport
                     // string. Login can only reproduce this if it uses the same key, the same
                     // password+salt order and UTF-8. Changing any of these makes every stored
                     // password unusable.
-                    using (HMACSHA256 hmac = new HMACSHA256(System.Text.Encoding.UTF8.GetBytes("HMAC_KEY_PLACEHOLDER")))
+                    using (HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes("HMAC_KEY_PLACEHOLDER")))
                     {
                         password = Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(password + salt)));
                     }
@@ -246,7 +246,7 @@ namespace Ventilations_rapport
                 }
             }
 
-            using (HMACSHA256 hmac = new HMACSHA256(System.Text.Encoding.UTF8.GetBytes("HMAC_KEY_PLACEHOLDER")))
+            using (HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes("HMAC_KEY_PLACEHOLDER")))
             {
                 password = Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(password + salt)));
             }

@@ -234,7 +234,7 @@ namespace Ventilations_rapport
 
                                 // The page offset is added to the template rows, so the new page
                                 // starts 68 rows below the previous one.
-                                Microsoft.Office.Interop.Excel.Range newPageRange = excelWorkSheet.get_Range("A" + (69 + (pageOffset)).ToString(), "AO" + (111 + (pageOffset)).ToString());
+                                Microsoft.Office.Interop.Excel.Range newPageRange = excelWorkSheet.get_Range("A" + (69 + pageOffset).ToString(), "AO" + (111 + pageOffset).ToString());
                                 excelSecondaryRange.Copy(newPageRange);
                                 pageRowCount = 0;
                                 pageOffset += 68;
@@ -254,7 +254,7 @@ namespace Ventilations_rapport
                                 if (pageRowCount == 40)
                                 {
                                     nextPage++;
-                                    Microsoft.Office.Interop.Excel.Range newPageRange = excelWorkSheet.get_Range("A" + (69 + (pageOffset)).ToString(), "AO" + (111 + (pageOffset)).ToString());
+                                    Microsoft.Office.Interop.Excel.Range newPageRange = excelWorkSheet.get_Range("A" + (69 + pageOffset).ToString(), "AO" + (111 + pageOffset).ToString());
                                     excelSecondaryRange.Copy(newPageRange);
                                     pageOffset += 68;
                                     // At this point lineOffset already holds the 40 lines
@@ -280,7 +280,7 @@ namespace Ventilations_rapport
                                 // that page.
                                 if (headerRow > 1)
                                 {
-                                    Excel.Range pageBreakRange = excelWorkSheet.Range["A" + (headerRow).ToString()];
+                                    Excel.Range pageBreakRange = excelWorkSheet.Range["A" + headerRow.ToString()];
                                     excelWorkSheet.HPageBreaks.Add(pageBreakRange);
                                 }
                                 excelWorkSheet.Cells[3 + pageOffset, 3].NumberFormat = "@";

@@ -818,7 +818,7 @@ namespace Ventilations_rapport
 
                 ProcessStartInfo proc = new ProcessStartInfo();
 
-                proc.FileName = (Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86) + @"\Ventilation Rapport\mysqldump.exe").Replace('\\', Path.DirectorySeparatorChar);
+                proc.FileName = (Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) + @"\Ventilation Rapport\mysqldump.exe").Replace('\\', Path.DirectorySeparatorChar);
 
                 proc.RedirectStandardInput = false;
                 proc.RedirectStandardOutput = true;
@@ -830,10 +830,9 @@ namespace Ventilations_rapport
                 proc.UseShellExecute = false;
 
                 Process p = Process.Start(proc);
-                string res;
                 // Standard output is read to the end before WaitForExit. Waiting first could block
                 // once the pipe buffer fills, because the dump would stall on the write.
-                res = p.StandardOutput.ReadToEnd();
+                string res = p.StandardOutput.ReadToEnd();
                 // WriteLine appends one extra line break after the dump text.
                 file.WriteLine(res);
                 p.WaitForExit();
